@@ -19,7 +19,7 @@ namespace TinDrapePoly
                 Point3dCollection points = new Point3dCollection();
                 for (int i = 1; i + 2 < words.Length; i += 3)
                     points.Add(new Point3d(double.Parse(words[i]), double.Parse(words[i + 1]), double.Parse(words[i + 2])));
-                TinSurfaceDrape.AddToModelSpace(words[0] == "tin" ? new CivilTinSurface(points) : new Polyline(points));
+                TinSurfaceDrape.AddToModelSpace(words[0] == "tin" ? new CivilTinSurface(points) : new Polyline(points) { Closed = words[0] == "closed" });
             }
             while (true)
             {

@@ -54,10 +54,10 @@ namespace TinDrapePoly
 
                         if (tinSurface != null)
                         {
-                            int numPts = poly.NumberOfVertices;
+                            int numPts = poly.NumberOfVertices + (poly.Closed ? 1 : 0);
                             for (int i = 0; i < numPts; i++)
                             {
-                                Point3d tmpPt = poly.GetPoint3dAt(i);
+                                Point3d tmpPt = poly.GetPoint3dAt(i % poly.NumberOfVertices);
                                 // Only vertex positions are copied; arc segments of the outline
                                 // are reduced to their end points before draping.
                                 pts.Add(new Point3d(tmpPt.X, tmpPt.Y, tmpPt.Z));

@@ -67,6 +67,8 @@ namespace Teigha.DatabaseServices
 
     public class Polyline(Point3dCollection vertices) : Entity(vertices)
     {
+        public bool Closed;
+
         public int NumberOfVertices => Points.Count;
 
         public Point3d GetPoint3dAt(int index) => Points[index];

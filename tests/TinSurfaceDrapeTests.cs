@@ -25,7 +25,7 @@ namespace TinDrapePoly.Tests
         public void DrapesEachPathAsRed3dPolyline()
         {
             Assert.Contains("Not a TIN surface!", Run("TinDrapePoly\n2\n1\n2\n"));
-            Assert.Equal(new[] { "3 Polyline3d colour 1: (1,1,1) (5,2,5)", "4 Polyline3d colour 1: (8,8,8)" }, db.ModelSpace.Skip(2).Select(entity => entity.ToString()));
+            Assert.Equal(new[] { "3 Polyline3d colour 1: (1,1,1) (5,2,5)", "4 Polyline3d colour 1: (8,8,8) (1,1,1)" }, db.ModelSpace.Skip(2).Select(entity => entity.ToString()));
         }
 
         [Fact]
