@@ -57,10 +57,9 @@ namespace TinDrapePoly
                             int numPts = poly.NumberOfVertices + (poly.Closed ? 1 : 0);
                             for (int i = 0; i < numPts; i++)
                             {
-                                Point3d tmpPt = poly.GetPoint3dAt(i % poly.NumberOfVertices);
                                 // Only vertex positions are copied; arc segments of the outline
                                 // are reduced to their end points before draping.
-                                pts.Add(new Point3d(tmpPt.X, tmpPt.Y, tmpPt.Z));
+                                pts.Add(poly.GetPoint3dAt(i % poly.NumberOfVertices));
                             }
                             // Drape can return several paths for one outline, so each collection
                             // becomes its own 3D polyline.
